@@ -61,7 +61,7 @@ namespace Pylor {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Forbidden access: &quot;{1}&quot; to &quot;{2}&quot;.
+        ///   Looks up a localized string similar to Forbidden access: &quot;{0}&quot; to &quot;{1}&quot;.
         /// </summary>
         internal static string ForbiddenMessageFormat {
             get {
