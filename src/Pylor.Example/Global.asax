@@ -1,0 +1,1 @@
+<%@ Application Inherits="Pylor.Example.MvcApplication" Language="C#" %>
