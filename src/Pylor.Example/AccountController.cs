@@ -6,6 +6,9 @@ namespace Pylor.Example {
     /// Signs in the users listed in Web.config.
     /// </summary>
     public class AccountController : Controller {
+        /// <summary>
+        /// Signs in <paramref name="user"/> with a forms authentication cookie; a wrong password answers 403.
+        /// </summary>
         public ActionResult LogOn(string user, string password) {
             if (!FormsAuthentication.Authenticate(user, password)) {
                 return new HttpStatusCodeResult(403, "Wrong user name or password");

@@ -16,6 +16,9 @@ namespace Pylor.Example {
             userRoles = config;
         }
 
+        /// <summary>
+        /// The roles listed for <paramref name="username"/>, none for an unknown user.
+        /// </summary>
         public override string[] GetRolesForUser(string username) {
             string roles = userRoles[username] ?? "";
             return roles.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
