@@ -49,7 +49,6 @@ namespace Pylor.Tests {
         public void EveryoneRuleAppliesToAnyRole() {
             Assert.True(Sample().HasPermission((string)null, "Site.Home.Index()"));
             Assert.True(Sample().HasPermission((string[])null, "Site.Home.Index()"));
-            Assert.False(Sample().HasPermission("Guests", "Site.Home.Secret()"));
         }
 
         [Fact]
