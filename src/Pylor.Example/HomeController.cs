@@ -25,7 +25,7 @@ namespace Pylor.Example {
         /// A report, resource <c>Pylor.Example.HomeController.Report(year,format)</c>.
         /// </summary>
         public ActionResult Report(int year, string format) {
-            return Content("Report " + year + " as " + format + ", " + User.Identity.Name);
+            return Content("Report " + year + " as " + Server.HtmlEncode(format) + ", " + User.Identity.Name);
         }
     }
 }

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # End-to-end check of AccessControlAttribute: serves the example site with run.sh, signs in
-# bob (Members) and alice (Admins), and checks what each may reach.
+# bob (Members) and alice (Admins), and checks what each, and an anonymous user, may reach.
 site=$(cd "$(dirname "$0")" && pwd)
 base=http://127.0.0.1:8080
 work=$(mktemp -d)
@@ -32,11 +32,16 @@ forbidden() {
 expect "wrong password" "$(request bob -d 'user=bob&password=wrong' "$base/Account/LogOn")" 403
 expect "bob signs in" "$(request bob -d 'user=bob&password=bob-secret' "$base/Account/LogOn")" 200
 expect "alice signs in" "$(request alice -d 'user=alice&password=alice-secret' "$base/Account/LogOn")" 200
+expect "anonymous Admin" "$(request anonymous "$base/Home/Admin")" 500
+expect "anonymous Admin message" "$(forbidden '' 'Pylor.Example.HomeController.Admin()')" \
+    " to Pylor.Example.HomeController.Admin()"
 request bob "$base/Home/Index" > /dev/null
 expect "bob's Index" "$(cat "$work/page")" "Welcome, bob"
 expect "bob's Admin" "$(request bob "$base/Home/Admin")" 500
 expect "bob's Admin message" "$(forbidden bob 'Pylor.Example.HomeController.Admin()')" \
     "bob to Pylor.Example.HomeController.Admin()"
+request bob "$base/Home/Report?year=2010&format=a%20%3C%20b%20%26%20c" > /dev/null
+expect "bob's Report" "$(cat "$work/page")" "Report 2010 as a &lt; b &amp; c, bob"
 request alice "$base/Home/Admin" > /dev/null
 expect "alice's Admin" "$(cat "$work/page")" "Administration, alice"
 expect "alice's Report" "$(request alice "$base/Home/Report?year=2010&format=pdf")" 500

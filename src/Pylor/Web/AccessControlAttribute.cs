@@ -29,12 +29,12 @@ namespace Pylor.Web {
                 }                
             }        
 
-            if (!context.HttpContext.User.Identity.IsAuthenticated) {
-                return;
+            string[] roles = null;
+            if (context.HttpContext.User.Identity.IsAuthenticated) {
+                roles = Roles.GetRolesForUser();
             }
 
           
-            string[] roles = Roles.GetRolesForUser();
             string resource = GetRequestResource(context);
             if (rules.HasPermission(roles, resource)) {
                 return;
