@@ -30,7 +30,7 @@ namespace Pylor {
     /// with a regular expression.
     /// </summary>
     [Serializable]
-    [XmlType(AnonymousType = true, Namespace = "http://schemas.ixratec.com/pylor/2010/03/rules.xsd")]
+    [XmlType(AnonymousType = true, Namespace = Rules.Namespace)]
     public class Rule {
         private const string Everyone = "*";
 

@@ -12,8 +12,8 @@ namespace Pylor {
     /// This class encapsulates a list of rules that can determine if a user can access a resource or not.
     /// </summary>
     [Serializable]
-    [XmlType(AnonymousType = true, Namespace = "http://schemas.ixratec.com/pylor/2010/03/rules.xsd")]
-    [XmlRoot(Namespace = "http://schemas.ixratec.com/pylor/2010/03/rules.xsd", IsNullable = false)]
+    [XmlType(AnonymousType = true, Namespace = Rules.Namespace)]
+    [XmlRoot(Namespace = Rules.Namespace, IsNullable = false)]
     public class Rules : List<Rule> {
         /// <summary>
         /// The namespace used when serializing this class.
