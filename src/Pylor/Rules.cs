@@ -48,8 +48,7 @@ namespace Pylor {
         private bool HasPermission(Set<string> roles, string resource) {
             bool isAllowed = false;            
             foreach (Rule rule in this) {
-                var result = rule.HasPermission(roles, resource);
-                switch (result) {                
+                switch (rule.HasPermission(roles, resource)) {
                     case Permission.Deny: return false;
                     case Permission.Allow: isAllowed = true; break;
                     case Permission.Default: break;
@@ -124,8 +123,7 @@ namespace Pylor {
 
             using (XmlReader reader = XmlReader.Create(input, settings)) {                
                 XmlSerializer serializer = new XmlSerializer(typeof(Rules));
-                Rules result = (Rules)serializer.Deserialize(reader);
-                return result;
+                return (Rules)serializer.Deserialize(reader);
             }
         }
 
